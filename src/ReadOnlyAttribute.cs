@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+// USAGE: [ReadOnly] Set in field
+[AttributeUsage(AttributeTargets.Field, Inherited = true)]
+public class ReadOnlyAttribute : PropertyAttribute {
+
+}
