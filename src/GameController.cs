@@ -205,7 +205,7 @@ public class GameController : MonoBehaviour
                     if(checkCoroutine != null) StopCoroutine(checkCoroutine);
                     checkCoroutine = StartCoroutine(CheckVisible());
                     LevelsManager.Instance.cameraController.CalculateSide(mainCamera.WorldToScreenPoint(ball.transform.position));
-                    LevelsManager.Instance.cameraController.StartShifting();
+                    LevelsManager.Instance.cameraController.StartShifting(mainCamera.WorldToScreenPoint(ball.transform.position));
                 }
             }
         }

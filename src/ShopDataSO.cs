@@ -62,8 +62,8 @@ public class ShopDataSO: ScriptableObject
             // the items after them.
             items[i].id = i;
 
-            // Balls of type original are always marked unlocked in the editor.
-            if (items[i].unlockableType == Shop.UnlockableType.original) items[i].unlocked = true;
+            // Balls of type free are always marked unlocked in the editor.
+            if (items[i].unlockableType == Shop.UnlockableType.free) items[i].unlocked = true;
             items[i].description = "Will be setted automatically";
         }
     }
