@@ -18,7 +18,7 @@ public static class Host
         Scenes.Register();
         Assets.Make();
         SceneManager.LoadScene(0);
-        Engine.Frame();
+        Engine.Frames(1);
     }
 
     /// <summary>Runs one command line; false once the player quits.</summary>
@@ -63,7 +63,8 @@ public static class Host
 
     static void Click(string name, int n)
     {
-        Selectable target = Visible<Selectable>().Where(s => s.name == name && s.IsInteractable() && (s is Button || s is Toggle)).Skip(n - 1).FirstOrDefault();
+        Selectable target = Visible().Select(go => go.GetComponent<Selectable>())
+            .Where(s => s != null && s.name == name && s.IsInteractable() && (s is Button || s is Toggle)).Skip(n - 1).FirstOrDefault();
         if (target == null)
         {
             Console.WriteLine("no button " + name);
@@ -91,21 +92,20 @@ public static class Host
         Engine.Frame();
     }
 
-    /// <summary>Active components in hierarchy order, leaving out what a faded-out window holds.</summary>
-    static List<T> Visible<T>() where T : Component
+    /// <summary>Active objects in hierarchy order, leaving out what a faded-out window holds.</summary>
+    static List<GameObject> Visible()
     {
-        List<T> result = new List<T>();
-        foreach (GameObject root in Engine.Active<Transform>().Where(t => t.parent == null).Select(t => t.gameObject)) Collect(root.transform, result);
+        List<GameObject> result = new List<GameObject>();
+        foreach (Transform root in Engine.Active<Transform>().Where(t => t.parent == null)) Collect(root, result);
         return result;
     }
 
-    static void Collect<T>(Transform t, List<T> result) where T : Component
+    static void Collect(Transform t, List<GameObject> result)
     {
         if (!t.gameObject.activeInHierarchy) return;
         CanvasGroup group = t.GetComponent<CanvasGroup>();
         if (group != null && group.alpha == 0) return;
-        T c = t.GetComponent<T>();
-        if (c != null) result.Add(c);
+        result.Add(t.gameObject);
         for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), result);
     }
 
@@ -113,11 +113,13 @@ public static class Host
     public static string Screen()
     {
         StringBuilder s = new StringBuilder("--- screen\n");
-        foreach (Component c in Visible<Component>().Where(c => c is Text || c is Button || c is Toggle))
+        foreach (GameObject go in Visible())
         {
-            if (c is Text text) s.Append("text " + c.name + ": " + text.text.Replace("\n", " / ") + "\n");
-            else if (c is Toggle toggle) s.Append("toggle " + c.name + ": " + (toggle.isOn ? "on" : "off") + "\n");
-            else s.Append("button " + c.name + "\n");
+            Text text = go.GetComponent<Text>();
+            Toggle toggle = go.GetComponent<Toggle>();
+            if (text != null) s.Append("text " + go.name + ": " + text.text.Replace("\n", " / ") + "\n");
+            if (toggle != null) s.Append("toggle " + go.name + ": " + (toggle.isOn ? "on" : "off") + "\n");
+            if (go.GetComponent<Button>() != null) s.Append("button " + go.name + "\n");
         }
         Ball ball = UnityEngine.Object.FindObjectOfType<Ball>();
         Camera camera = Camera.main;

@@ -70,6 +70,7 @@ public static class Play
         PlayerPrefs.SetInt("TutorComplete", 1);
         Do("click Accept", "wait 4", "click Play");
         WaitFor(() => Ball.ActiveBall != null && Ball.ActiveBall.State == Ball.BallState.idle, 40);
+        Do("wait 0.5");
         return Ball.ActiveBall;
     }
 

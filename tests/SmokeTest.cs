@@ -1,0 +1,14 @@
+using UnityEngine;
+using Xunit;
+
+public class SmokeTest
+{
+    [Fact]
+    public void StrikeRollsIntoPocket()
+    {
+        Ball ball = Play.ToLevel(0);
+        string printed = Play.Strike(0, 300);
+        Play.WaitFor(() => LevelsManager.LoadedLevel.currentSubLevel == 1, 15);
+        Assert.Contains("sound: strike", printed);
+    }
+}
