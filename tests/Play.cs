@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -34,13 +36,20 @@ public static class Play
         Host.Start();
     }
 
+    static readonly Dictionary<FieldInfo, object> initial = new Dictionary<FieldInfo, object>();
+
+    /// <summary>Static fields back to their values at the first launch; collections new and empty.</summary>
     static void ResetStatics(Assembly assembly, Func<Type, bool> which)
     {
         foreach (Type type in assembly.GetTypes().Where(t => which(t) && !t.IsGenericTypeDefinition && !t.Name.StartsWith("<")))
         {
             foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            type.TypeInitializer?.Invoke(null, null);
+            {
+                if (f.IsInitOnly || f.IsLiteral) continue;
+                if (!initial.ContainsKey(f)) initial[f] = f.GetValue(null);
+                object value = initial[f];
+                f.SetValue(null, value is ICollection && !(value is Array) ? Activator.CreateInstance(value.GetType()) : value);
+            }
         }
     }
 

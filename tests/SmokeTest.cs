@@ -11,4 +11,13 @@ public class SmokeTest
         Play.WaitFor(() => LevelsManager.LoadedLevel.currentSubLevel == 1, 15);
         Assert.Contains("sound: strike", printed);
     }
+
+    [Fact]
+    public void SecondLaunchSkipsConsent()
+    {
+        Play.ToMenu();
+        Play.Launch(keepProgress: true);
+        Play.Do("wait 4");
+        Assert.Equal(1, Engine.LoadedScene);
+    }
 }
