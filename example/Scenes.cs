@@ -96,8 +96,8 @@ public static class Scenes
         SettingsController settings = Build.Obj("Settings", canvas, active: false).AddComponent<SettingsController>();
         settings.mainPanel = Build.UI("SettingsPanel", canvas, 540, 960, 1000, 1600, false);
         Transform panel = settings.mainPanel.transform;
-        settings.soundsOn = Build.Image("SoundOn", panel, 300, 1300).gameObject;
-        settings.musicOn = Build.Image("MusicOn", panel, 300, 1150).gameObject;
+        settings.soundsOn = Build.Text("SoundOn", panel, 300, 1300, "sound on").gameObject;
+        settings.musicOn = Build.Text("MusicOn", panel, 300, 1150, "music on").gameObject;
         settings.appIdText = Build.Text("UserId", panel, 540, 700, "User ID:");
         settings.deviceID = Build.Text("DeviceId", panel, 540, 600);
         Build.Button("SettingsButton", canvas, 150, 1750, () => settings.Show(true));
@@ -145,7 +145,7 @@ public static class Scenes
         Assets.Set(shop, "openBallPanel", newBall);
         Assets.Set(shop, "openBallPreview", Build.Image("NewBallPreview", newBall.transform, 540, 1000));
         Assets.Set(shop, "onButtonPreview", Build.Image("ShopButtonPreview", shopButton.transform, 930, 1750));
-        Assets.Set(shop, "notifyIcons", new[] { Build.Image("ShopBadge", shopButton.transform, 980, 1800).gameObject });
+        Assets.Set(shop, "notifyIcons", new[] { Build.Text("ShopBadge", shopButton.transform, 980, 1800, "new").gameObject });
         Assets.Set(shop, "progressTexts", new[] { Build.Text("ShopProgress", panel.transform, 540, 1600) });
         Assets.Set(shop, "descriptionText", Build.Text("ItemDescription", panel.transform, 540, 600));
         Assets.Set(shop, "priceText", Build.Text("ItemPrice", panel.transform, 540, 500));
@@ -156,8 +156,8 @@ public static class Scenes
             ShopItem item = items[i] = Build.UI("Item_" + (i + 1), panel.transform, 200 + i * 130, 800, 120, 120).AddComponent<ShopItem>();
             item.gameObject.AddComponent<Button>().onClick.AddListener(item.Select);
             item.previewImage = item.gameObject.AddComponent<Image>();
-            item.notificationIcon = Build.Image("ItemBadge", item.transform, 240 + i * 130, 840).gameObject;
-            item.selectedIcon = Build.Image("ItemSelected", item.transform, 200 + i * 130, 740).gameObject;
+            item.notificationIcon = Build.Text("ItemBadge", item.transform, 240 + i * 130, 840, "new").gameObject;
+            item.selectedIcon = Build.Text("ItemSelected", item.transform, 200 + i * 130, 740, "selected").gameObject;
         }
         Assets.Set(shop, "shopItems", items);
         Assets.Set(shop, "selectedIndicators", new[] { Build.Image("Page_1", panel.transform, 500, 200).gameObject, Build.Image("Page_2", panel.transform, 580, 200).gameObject });
