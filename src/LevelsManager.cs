@@ -139,7 +139,6 @@ public class LevelsManager : MonoBehaviour
         for (int i = 0; i < spawns.Length; i++)
         {
             coins[i] = Instantiate(coinPrefab, spawns[i]);
-            coins[i].transform.position = spawns[i].position;
         }
     }
 
