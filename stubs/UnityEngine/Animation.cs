@@ -13,18 +13,14 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        private readonly string stateName;
-
         internal AnimatorStateInfo(string name, float length, float normalizedTime)
         {
-            stateName = name;
             this.length = length;
             this.normalizedTime = normalizedTime;
         }
 
         public float length { get; }
         public float normalizedTime { get; }
-        public bool IsName(string name) { return name == stateName; }
     }
 
     // One state of an animator, set up by the host; shared between clones and never changed after set-up.
@@ -281,11 +277,6 @@ namespace UnityEngine
             Console.WriteLine("sound: " + clip.name + " (volume " + volume.ToString(CultureInfo.InvariantCulture) + ")");
             playing = true;
             endTime = Time.unscaledTime + clip.length;
-        }
-
-        public void Stop()
-        {
-            playing = false;
         }
     }
 }

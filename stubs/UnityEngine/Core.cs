@@ -19,7 +19,6 @@ namespace UnityEngine
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
         public int GetInstanceID() { return id; }
-        public override string ToString() { return name; }
         public override int GetHashCode() { return id; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other is Object o && this == o) || (other is null && destroyed); }
 
@@ -31,7 +30,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
         public static void Destroy(Object obj) { if (!IsNull(obj)) Engine.destroyQueue.Add(obj); }
-        public static void Destroy(Object obj, float t) { Destroy(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -59,7 +57,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components)
         {
@@ -72,7 +69,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy { get { return activeSelfValue && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public bool CompareTag(string t) { return tag == t; }
@@ -151,12 +147,10 @@ namespace UnityEngine
         public override string name { get { return go.name; } set { go.name = value; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
         public bool CompareTag(string t) { return go.CompareTag(t); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -176,7 +170,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled { get { return enabledValue && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -212,8 +205,8 @@ namespace UnityEngine
     }
 
     // Blank placeholders for art assets.
-    public class Material : Object { public Material() { } public Material(string name) { this.name = name; } }
-    public class Sprite : Object { public Sprite() { } public Sprite(string name) { this.name = name; } }
+    public class Material : Object { public Material(string name) { this.name = name; } }
+    public class Sprite : Object { public Sprite(string name) { this.name = name; } }
     public class Light : Behaviour { public Color color = Color.white; }
 
     public class YieldInstruction { }
@@ -644,7 +637,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+            if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             if (f.DeclaringType.Assembly == stubs || f.DeclaringType == typeof(Transform)) return true;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
@@ -667,11 +660,11 @@ namespace UnityEngine
                 foreach (object item in list) result.Add(CopyValue(item, map));
                 return result;
             }
-            if (type.IsValueType || !type.IsSerializable) return value;
+            if (type.IsValueType || !type.IsDefined(typeof(SerializableAttribute), false)) return value;
             object copy = Activator.CreateInstance(type, true);
             for (Type t = type; t != null; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsNotSerialized) f.SetValue(copy, CopyValue(f.GetValue(value), map));
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)) f.SetValue(copy, CopyValue(f.GetValue(value), map));
             return copy;
         }
     }

@@ -170,11 +170,7 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject { get { return collider is null ? null : collider.gameObject; } }
-        public Transform transform { get { return collider is null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider is null ? null : collider.attachedRigidbody; } }
         public ContactPoint[] contacts { get; internal set; }
-        public int contactCount { get { return contacts.Length; } }
-        public ContactPoint GetContact(int index) { return contacts[index]; }
     }
 
     public struct RaycastHit
@@ -183,8 +179,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public static class Physics
@@ -463,7 +457,6 @@ namespace UnityEngine
         public Material sharedMaterial { get; set; }
         public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
         public Bounds localBounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
-        public bool isVisible { get { return visible; } }
 
         public Bounds bounds
         {

@@ -103,8 +103,6 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset() : this(string.Empty) { }
-
         public TextAsset(string text)
         {
             this.text = text;
@@ -232,19 +230,9 @@ namespace UnityEngine
             Log(message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("warning: " + Text(message));
-        }
-
         public static void LogError(object message)
         {
             Console.WriteLine("error: " + Text(message));
-        }
-
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
         }
 
         // One line: the exception's type name and message (a reflection call's wrapper is unwrapped).
