@@ -9,11 +9,6 @@ public class BootAndMenuTests
 {
     const string Cheats = "{\"cheatsAllBuilds\": true}";
 
-    static bool Shown(string name)
-    {
-        return Engine.Active<Transform>().Any(t => t.name == name);
-    }
-
     static int Count(string text, string part)
     {
         return text.Split('\n').Count(line => line.StartsWith(part));
@@ -49,7 +44,7 @@ public class BootAndMenuTests
         Play.ToMenu();
         Play.Launch(keepProgress: true);
         Assert.DoesNotContain("GdprText", Play.Screen());
-        Assert.True(Shown("Logo"));
+        Assert.True(Play.Shown("Logo"));
         string printed = Play.Do("wait 3.2");
         Assert.Equal(1, Engine.LoadedScene);
         Assert.Contains("analytics: PreloaderComplete", printed);
@@ -113,9 +108,9 @@ public class BootAndMenuTests
     public void Job04_LoadingWithRemoteTuning()
     {
         Play.Launch(remoteConfig: "{\"minStrikeForceLevel_0\": 3, \"maxStrikeForceLevel_0\": 12, \"strikesCountLevel_1_sublevel_0\": 7, \"gravityMoon_1\": 0.3}");
-        Assert.False(Shown("Logo"));
+        Assert.False(Play.Shown("Logo"));
         Play.Do("click Accept", "wait 2.9");
-        Assert.True(Shown("Logo"));
+        Assert.True(Play.Shown("Logo"));
         Assert.Equal(0, Engine.LoadedScene);
         Play.Do("wait 0.2");
         Assert.Equal(1, Engine.LoadedScene);
@@ -209,14 +204,14 @@ public class BootAndMenuTests
         Assert.NotNull(GdprWindowController.AdvertisingId);
         Assert.Contains("text UserId: User ID: " + GdprWindowController.AdvertisingId + "\n", screen);
         Assert.Contains("text DeviceId: Device ID: " + SystemInfo.deviceUniqueIdentifier + "\n", screen);
-        Assert.True(Shown("SoundOn") && Shown("MusicOn"));
+        Assert.True(Play.Shown("SoundOn") && Play.Shown("MusicOn"));
 
         Play.Do("click Sound", "click Music");
-        Assert.False(Shown("SoundOn") || Shown("MusicOn"));
+        Assert.False(Play.Shown("SoundOn") || Play.Shown("MusicOn"));
         Assert.Equal(0f, SoundsManager.SoundsVolume);
         Assert.Equal(0f, Engine.Active<AudioSource>().Single(a => a.loop).volume);
         Play.Do("click Sound");
-        Assert.True(Shown("SoundOn"));
+        Assert.True(Play.Shown("SoundOn"));
         Assert.Equal(1f, SoundsManager.SoundsVolume);
 
         Assert.Contains("toggle Toggle: on", Play.Do("click PrivacySettings", "wait 1", "screen"));

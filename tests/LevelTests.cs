@@ -8,11 +8,6 @@ public class LevelTests
     const string WeakStrikes = "{\"maxStrikeForceLevel_0\": 4, \"maxForceMultiplayer\": 1}";
     const string OneStrike = "{\"strikesCountLevel_0_sublevel_0\": 1}";
 
-    static bool Shown(string name)
-    {
-        return Engine.Active<Transform>().Any(t => t.name == name);
-    }
-
     static int StrikesShown()
     {
         return Engine.Active<Transform>().Count(t => t.name == "Strike");
@@ -61,12 +56,12 @@ public class LevelTests
         Assert.Equal("Props_Medieval_1(Clone)", LoadingManager.preloadedLevelStuff.name);
         Assert.Equal(3, Ball.ActiveBall.prefabId);
         Assert.False(Ball.ActiveBall.gameObject.activeSelf);
-        Assert.True(Shown("Hole_black") && !Shown("Hole_yellow"));
+        Assert.True(Play.Shown("Hole_black") && !Play.Shown("Hole_yellow"));
         string screen = Play.Screen();
         Assert.Contains("text CurrentLevel: 3", screen);
         Assert.Contains("text NextLevel: 4", screen);
         Assert.Contains("text Coins: 0", screen);
-        Assert.False(Shown("Strikes"));
+        Assert.False(Play.Shown("Strikes"));
         Assert.Contains("analytics: levelStart level=3", printed);
         Assert.Equal(Opening.OpeningState.acting, level.opening.State);
 
@@ -77,11 +72,11 @@ public class LevelTests
         Assert.Equal(first.pocketPosition.position, LevelsManager.Instance.pocket.transform.position);
         Assert.Equal(first.cameraPositon.position, Camera.main.transform.position);
         Assert.Equal(3, StrikesShown());
-        Assert.True(Shown("Sublevel_1") && !Shown("Sublevel_2"));
+        Assert.True(Play.Shown("Sublevel_1") && !Play.Shown("Sublevel_2"));
         Coin[] coins = Engine.Active<Coin>().ToArray();
         Assert.Equal(2, coins.Length);
         Assert.All(coins, c => Assert.Contains(first.coinsSpawns, s => s.position == c.transform.position));
-        Assert.True(Shown("Pointer"));
+        Assert.True(Play.Shown("Pointer"));
     }
 
     [Theory]
@@ -113,7 +108,7 @@ public class LevelTests
         Vector2 at = Play.BallOnScreen();
         Assert.DoesNotContain("sound: strike", Touch(at, new Vector2(60, at.y)));
         Assert.Equal(Ball.BallState.idle, ball.State);
-        Assert.False(Shown("Arrow"));
+        Assert.False(Play.Shown("Arrow"));
 
         Input.SetTouch(at, TouchPhase.Began);
         Engine.Frame();
@@ -122,15 +117,15 @@ public class LevelTests
             Input.SetTouch(at - new Vector2(0, 50 * i), TouchPhase.Moved);
             Engine.Frame();
         }
-        Assert.True(Shown("Arrow"));
+        Assert.True(Play.Shown("Arrow"));
         Assert.Equal(300 / (1080 * 0.33f), UiController.Instance.forceFillImage.fillAmount, 3);
-        Assert.Equal(4, Enumerable.Range(1, 5).Count(i => Shown("Fill_" + i)));
+        Assert.Equal(4, Enumerable.Range(1, 5).Count(i => Play.Shown("Fill_" + i)));
         Input.SetTouch(at - new Vector2(0, 300), TouchPhase.Ended);
         string printed = Play.Do("wait 0.1");
         Assert.Contains("sound: strike", printed);
         Assert.Equal(Ball.BallState.moving, ball.State);
         Assert.True(ball.rb.velocity.z > 0 && Mathf.Abs(ball.rb.velocity.x) < 0.01f);
-        Assert.False(Shown("Arrow"));
+        Assert.False(Play.Shown("Arrow"));
         Assert.Equal(2, StrikesShown());
         Assert.Equal(1, PlayerPrefs.GetInt("strikesCount"));
     }
@@ -155,11 +150,11 @@ public class LevelTests
         Play.ToLevel(0, OneStrike);
         string printed = Play.Strike(0, 140) + Rest();
         Assert.Contains("analytics: levelFailed level=1 attempts_count=1", printed);
-        Assert.True(Shown("RevivePanel"));
+        Assert.True(Play.Shown("RevivePanel"));
         printed = Play.Strike(0, 140);
         Assert.DoesNotContain("sound: strike", printed);
         Assert.Contains("analytics: levelFailed level=1 attempts_count=2", printed);
-        Assert.True(Shown("LosePanel") && !Shown("RevivePanel"));
+        Assert.True(Play.Shown("LosePanel") && !Play.Shown("RevivePanel"));
     }
 
     [Fact]
@@ -169,7 +164,7 @@ public class LevelTests
         Assert.Equal(Ball.BallState.idle, ball.State);
         Play.Strike(-220, 125);
         Assert.Equal(Ball.BallState.moving, ball.State);
-        Assert.False(Shown("Pointer"));
+        Assert.False(Play.Shown("Pointer"));
         Play.Do("wait 0.2");
         float drag = ball.rb.drag;
         Play.Do("wait 0.2");
@@ -192,11 +187,11 @@ public class LevelTests
         ball.rb.velocity = Vector3.zero;
         Play.Do("wait " + stillMoving);
         Assert.Equal(Ball.BallState.moving, ball.State);
-        Assert.False(Shown("Pointer"));
+        Assert.False(Play.Shown("Pointer"));
         Play.Do("wait " + (resting - stillMoving));
         Assert.Equal(Ball.BallState.idle, ball.State);
         Assert.Equal(RigidbodyConstraints.FreezeAll, ball.rb.constraints);
-        Assert.True(Shown("Pointer"));
+        Assert.True(Play.Shown("Pointer"));
     }
 
     [Theory]
@@ -247,8 +242,8 @@ public class LevelTests
         Rest();
         Play.Do("wait 0.05");
         Assert.True(Camera.main.transform.localPosition.x < 0);
-        Assert.False(Shown("Pointer"));
-        Play.WaitFor(() => Shown("Pointer"), 5);
+        Assert.False(Play.Shown("Pointer"));
+        Play.WaitFor(() => Play.Shown("Pointer"), 5);
         Play.Do("wait 0.1");
         Assert.True(Play.BallOnScreen().x >= 1080 * 0.34f - 1);
         MeshRenderer bush = Engine.Active<MeshRenderer>().First(r => r.name == "Bush");
@@ -273,18 +268,18 @@ public class LevelTests
         Assert.Contains("sound: nextSublevel", printed);
         Assert.Equal(1, level.currentSubLevel);
         Assert.Equal(level.subLevels[1].pocketPosition.position, pocket.transform.position);
-        Assert.True(Shown("Sublevel_1") && Shown("Sublevel_2"));
+        Assert.True(Play.Shown("Sublevel_1") && Play.Shown("Sublevel_2"));
         Assert.Contains("text Coins: 22", Play.Screen());
         Rest();
         Assert.Equal(level.subLevels[1].cameraPositon.position, Camera.main.transform.position);
         Assert.Equal(4, StrikesShown());
 
         Play.Strike(0, 300);
-        Play.WaitFor(() => Shown("WinPanel"), 8);
-        Assert.False(Shown("HUD"));
+        Play.WaitFor(() => Play.Shown("WinPanel"), 8);
+        Assert.False(Play.Shown("HUD"));
         Assert.Equal(1, PlayerPrefs.GetInt("gamesPlayedCount"));
         Assert.Equal(64, Shop.Instance.PlayerCoinsCount);
-        Assert.True(Shown("NewBallPanel"));
+        Assert.True(Play.Shown("NewBallPanel"));
         Assert.DoesNotContain("scene: 2", Play.Do("wait 5"));
         printed = Play.Do("click CloseNewBall", "wait 5");
         Assert.Contains("analytics: levelStart level=2", printed);
@@ -301,10 +296,10 @@ public class LevelTests
         Play.Do("wait 1.5");
         Assert.Contains("text ReviveTime: 4", Play.Screen());
         Play.Do("wait 4");
-        Assert.True(Shown("LosePanel") && !Shown("RevivePanel"));
+        Assert.True(Play.Shown("LosePanel") && !Play.Shown("RevivePanel"));
         string printed = Play.Do("click Restart", "wait 0.1");
         Assert.Contains("analytics: levelStart level=1", printed);
-        Assert.False(Shown("LosePanel"));
+        Assert.False(Play.Shown("LosePanel"));
 
         Rest(30);
         Ball ball = Ball.ActiveBall;
@@ -312,7 +307,7 @@ public class LevelTests
         Play.Strike(0, 140);
         Rest();
         Play.Do("wait 0.1", "click Revive", "wait 0.1");
-        Assert.False(Shown("RevivePanel") || Shown("LosePanel"));
+        Assert.False(Play.Shown("RevivePanel") || Play.Shown("LosePanel"));
         Assert.Equal(1, Time.timeScale);
         Rest();
         Assert.Equal(start, ball.transform.position);
@@ -335,7 +330,7 @@ public class LevelTests
         Assert.All(Engine.Active<Coin>(), c => Assert.Contains(level.subLevels[1].coinsSpawns, s => s.position == c.transform.position));
         Rest();
         Play.Strike(0, 300);
-        Play.WaitFor(() => Shown("WinPanel"), 8);
+        Play.WaitFor(() => Play.Shown("WinPanel"), 8);
         Assert.Equal(64, PlayerPrefs.GetInt("Coins"));
     }
 
@@ -364,7 +359,7 @@ public class LevelTests
 
         Ball old = Ball.ActiveBall;
         Play.Strike(0, 140);
-        Assert.True(Shown("NewBallPanel"));
+        Assert.True(Play.Shown("NewBallPanel"));
         string printed = Play.Do("click Use", "wait 0.1");
         Assert.Contains("analytics: Equip name=5", printed);
         Assert.Equal(4, PlayerPrefs.GetInt("SelectedBall"));
@@ -386,14 +381,14 @@ public class LevelTests
         PlayerPrefs.SetInt("strikesCount", 9);
         PlayerPrefs.SetInt("Coins", 49);
         Play.Do("click Accept", "wait 4");
-        Assert.True(Shown("NewBallPanel"));
+        Assert.True(Play.Shown("NewBallPanel"));
         Assert.Equal(1, PlayerPrefs.GetInt("ShopItemUnlocked_1"));
         Play.Do("click CloseNewBall");
-        Assert.True(Shown("ShopBadge"));
+        Assert.True(Play.Shown("ShopBadge"));
         Play.Do("click ShopButton");
         Assert.Contains(Engine.Active<Transform>(), t => t.name == "ItemBadge" && t.parent.name == "Item_2");
         Play.Do("click Item_2");
-        Assert.False(Shown("ItemBadge") || Shown("ShopBadge"));
+        Assert.False(Play.Shown("ItemBadge") || Play.Shown("ShopBadge"));
         string screen = Play.Do("click Item_6", "click Buy", "screen");
         Assert.Contains("text ShopProgress: 2/6", screen);
         Assert.Contains("text Coins: 49", screen);
@@ -406,13 +401,13 @@ public class LevelTests
         Play.Strike(0, 300);
         Assert.Equal(1, PlayerPrefs.GetInt("ShopItemUnlocked_4"));
         Play.Do("click CloseNewBall");
-        Play.WaitFor(() => Shown("NewBallPanel"), 5);
+        Play.WaitFor(() => Play.Shown("NewBallPanel"), 5);
         Assert.Equal(1, PlayerPrefs.GetInt("ShopItemUnlocked_2"));
         Play.Do("click CloseNewBall");
         Rest();
         Play.Strike(0, 300);
-        Play.WaitFor(() => Shown("WinPanel"), 8);
-        Assert.True(Shown("NewBallPanel"));
+        Play.WaitFor(() => Play.Shown("WinPanel"), 8);
+        Assert.True(Play.Shown("NewBallPanel"));
         Assert.Equal(1, PlayerPrefs.GetInt("ShopItemUnlocked_3"));
     }
 
@@ -430,13 +425,13 @@ public class LevelTests
         string printed = Play.Strike(0, 140);
         Assert.Contains("analytics: tutorialComplete", printed);
         Assert.Equal(1, PlayerPrefs.GetInt("TutorComplete"));
-        Assert.False(Shown("Hand"));
+        Assert.False(Play.Shown("Hand"));
 
         Play.Launch(keepProgress: true);
         Play.Do("wait 4", "click Play");
         Rest(30);
         Play.Do("wait 2");
-        Assert.False(Shown("Hand"));
+        Assert.False(Play.Shown("Hand"));
         Assert.Null(UnityEngine.Object.FindObjectOfType<Tutorial>());
     }
 }

@@ -89,6 +89,12 @@ public static class Play
         Assert.True(condition(), "waited " + seconds + " s");
     }
 
+    /// <summary>Whether an object of that name is active in the scene.</summary>
+    public static bool Shown(string name)
+    {
+        return Engine.Active<Transform>().Any(t => t.name == name);
+    }
+
     public static Vector2 BallOnScreen()
     {
         return Camera.main.WorldToScreenPoint(Ball.ActiveBall.transform.position);
