@@ -280,7 +280,7 @@ namespace UnityEngine
         internal static int pendingScene = -1;
         public static int LoadedScene { get; private set; } = -1;
 
-        public static bool IsMainThread { get { return Thread.CurrentThread.ManagedThreadId == mainThread; } }
+        internal static bool IsMainThread { get { return Thread.CurrentThread.ManagedThreadId == mainThread; } }
 
         /// <summary>Objects made inside build are assets: no messages, never found, never unloaded.</summary>
         public static void MakeAssets(Action build)
@@ -290,7 +290,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs an action the way the frame runs its own parts (task continuations come back to the loop).</summary>
-        public static void Run(Action action)
+        static void Run(Action action)
         {
             Task task = new Task(action);
             task.RunSynchronously(scheduler);
