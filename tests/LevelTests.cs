@@ -29,13 +29,6 @@ public class LevelTests
         return Until(() => Ball.ActiveBall != null && Ball.ActiveBall.State == Ball.BallState.idle, seconds) + Play.Do("wait 0.1");
     }
 
-    static string ToLevelScene(int level)
-    {
-        PlayerPrefs.SetInt("CurrentLevel", level);
-        PlayerPrefs.SetInt("TutorComplete", 1);
-        return Play.Do("click Accept", "wait 4", "click Play", "wait 0.05");
-    }
-
     static string Touch(Vector2 from, Vector2 to)
     {
         return Play.Do(System.FormattableString.Invariant($"drag {from.x} {from.y} {to.x} {to.y}"));
@@ -47,7 +40,7 @@ public class LevelTests
         Play.Launch();
         PlayerPrefs.SetInt("NextLevel", 3);
         PlayerPrefs.SetInt("SelectedBall", 3);
-        string printed = ToLevelScene(2);
+        string printed = Play.ToLevelScene(2);
         Level level = LevelsManager.LoadedLevel;
         Level prefab = LevelsManager.Instance.levels[2];
         Assert.Equal("Medieval_1(Clone)", level.name);
@@ -89,7 +82,7 @@ public class LevelTests
     public void Job07_OpeningPlaysThroughToSublevel1(int index)
     {
         Play.Launch();
-        ToLevelScene(index);
+        Play.ToLevelScene(index);
         Level level = LevelsManager.LoadedLevel;
         float start = Time.time;
         Assert.NotEqual(Opening.OpeningState.ended, level.opening.State);
@@ -340,7 +333,7 @@ public class LevelTests
         Play.Launch();
         PlayerPrefs.SetInt("Coins", 60);
         PlayerPrefs.SetInt("strikesCount", 9);
-        ToLevelScene(0);
+        Play.ToLevelScene(0);
         Rest(30);
         string screen = Play.Do("click ShopButton", "screen");
         Assert.Contains("text ShopProgress: 1/6", screen);

@@ -75,12 +75,18 @@ public static class Play
     public static Ball ToLevel(int level = 0, string remoteConfig = null)
     {
         Launch(false, remoteConfig);
-        PlayerPrefs.SetInt("CurrentLevel", level);
-        PlayerPrefs.SetInt("TutorComplete", 1);
-        Do("click Accept", "wait 4", "click Play");
+        ToLevelScene(level);
         WaitFor(() => Ball.ActiveBall != null && Ball.ActiveBall.State == Ball.BallState.idle, 40);
         Do("wait 0.5");
         return Ball.ActiveBall;
+    }
+
+    /// <summary>After a launch: the saved level, tutorial done, accept, then Play; returns what was printed.</summary>
+    public static string ToLevelScene(int level)
+    {
+        PlayerPrefs.SetInt("CurrentLevel", level);
+        PlayerPrefs.SetInt("TutorComplete", 1);
+        return Do("click Accept", "wait 4", "click Play", "wait 0.05");
     }
 
     public static void WaitFor(Func<bool> condition, float seconds)
