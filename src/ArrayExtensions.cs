@@ -20,7 +20,7 @@ public static class ArrayExtensions {
 			if (count < array.Length)
 			{
 				T item = array.RandomItem();
-				while (result.Contains(item))
+				while (System.Array.IndexOf(result, item, 0, i) >= 0)
 				{
 					item = array.RandomItem();
 				}
@@ -44,7 +44,7 @@ public static class ArrayExtensions {
 				// canRepeat matters only in the distinct branch.
 				if (!canRepeat)
 				{
-					while (result.Contains(item))
+					while (System.Array.IndexOf(result, item, 0, i) >= 0)
 					{
 						item = array.RandomItem();
 					}

@@ -363,7 +363,7 @@ public class Ball : MonoBehaviour
         if (flyingTime > maxFlyingTime)
         {
             Collider[] overlappedColliders = Physics.OverlapSphere(transform.position, sphereCollider.radius + 0.01f, GameController.ActiveGameController.checkBallMask);
-            if (overlappedColliders.Length > 0)
+            if (System.Array.Exists(overlappedColliders, c => c.gameObject != gameObject))
             {
                 // Forced entries are dropped on the next real collision, before that collision is
                 // added.

@@ -179,8 +179,8 @@ public class CameraController : MonoBehaviour
                     }
                 }
             }
-            // Horizontal correction is handled only once no vertical offset remains.
-            if (startPos.x != 0 && startPos.y == 0)
+            // Horizontal correction is handled only once the vertical one has arrived.
+            if (startPos.x != 0 && ballYArrived)
             {
                 if (startPos.x > 0)
                 {

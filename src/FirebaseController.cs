@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Firebase.Analytics;
+using Firebase.Extensions;
 using Firebase.RemoteConfig;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -76,9 +77,9 @@ public class FirebaseController : AbstractSDKController
 
     private void InitFirebase()
     {
-        // The continuation may run off the Unity main thread, so the callbacks it triggers must
-        // not rely on main-thread-only Unity calls.
-        Firebase.FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task => {
+        // The continuation runs on the Unity main thread, so the callbacks it triggers may start
+        // coroutines.
+        Firebase.FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task => {
             var dependencyStatus = task.Result;
             if (dependencyStatus == Firebase.DependencyStatus.Available)
             {

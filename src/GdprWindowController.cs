@@ -158,8 +158,8 @@ public class GdprWindowController : MonoBehaviour
     private static UnityEngine.Application.AdvertisingIdentifierCallback advertisingIdCallback = null;
 
     /// <summary>
-    /// Unlike FirebaseController, a duplicate does not return after Destroy, so it still requests
-    /// the advertising ID.
+    /// As in FirebaseController, a duplicate returns after Destroy, so only the kept instance
+    /// requests the advertising ID.
     /// </summary>
     private void Awake()
     {
@@ -172,6 +172,7 @@ public class GdprWindowController : MonoBehaviour
         else if (this != s_Instance)
         {
             Destroy(gameObject);
+            return;
         }
 
         // Cleared until the platform callback delivers a value; it may stay null where the request

@@ -68,9 +68,9 @@ public class PointerHandler : MonoBehaviour
 
     private void Update()
     {
-        // Checked every frame so a touch reaching the edge cancels the drag even while it stays
+        // Checked every frame of a drag so a touch reaching the edge cancels it even while it stays
         // over this object.
-        if (IsPointerOnScreenEdge())
+        if (mouseInside != null && IsPointerOnScreenEdge())
         {
             PointerOnEdge();
         }

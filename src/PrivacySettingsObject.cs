@@ -80,6 +80,7 @@ public class PrivacySettingsObject : WindowController
         {
             afterTipsText.text = text;
             afterTipsText.gameObject.SetActive(true);
+            afterTipsText.transform.SetAsLastSibling();
         }
 
         return this;

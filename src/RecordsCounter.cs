@@ -85,8 +85,7 @@ public class RecordsCounter : MonoBehaviour
 
     public static void OnBallInPocket() 
     {
-        // Pays levelCompletedReward, not ballInPocketReward.
-        Shop.Instance.AddCoins(instance.rewardsData.levelCompletedReward);
+        Shop.Instance.AddCoins(instance.rewardsData.ballInPocketReward);
         inHolesCount++;
         PlayerPrefs.SetInt("inHolesCount",inHolesCount);
 

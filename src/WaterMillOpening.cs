@@ -65,6 +65,7 @@ public class WaterMillOpening : Opening
     {
         this.SetCameraPosition(LevelsManager.Instance.cameraController.transform);
         upController.ResetLocalPositions();
+        scalersController.Reset();
         movedUp = scaled = millStarted = false;
 
         var emission = waterParticle.emission;

@@ -326,6 +326,7 @@ public class BootAndMenuTests
         Assert.Equal(2, coins.Select(c => c.transform.position).Distinct().Count());
         Assert.All(coins, c => Assert.Contains(spawns, s => s.position == c.transform.position));
         Assert.All(coins, c => Assert.True(Vector3.Angle(c.modelTransform.forward, camera.transform.position - c.modelTransform.position) < 1));
+        Assert.Contains(0, Enumerable.Range(0, 50).SelectMany(_ => new[] { 0, 1, 2 }.RandomArray(2)));
         Assert.Contains("text BallStatsText: state: / idle /", Play.Screen());
 
         Play.Strike(0, 300);

@@ -92,6 +92,12 @@ public class LevelTests
         Rest(5);
         Assert.Equal(level.subLevels[0].cameraPositon.position, Camera.main.transform.position);
         Assert.Same(level.subLevels[0].cameraPositon, Camera.main.transform.parent);
+        if (level.opening is WaterMillOpening mill)
+        {
+            // A replay starts from the reset state, the scaled objects back at zero.
+            mill.ResetState(null);
+            Assert.All(mill.scalersController.items, s => Assert.Equal(Vector3.zero, s.transform.localScale));
+        }
     }
 
     [Fact]
@@ -245,12 +251,20 @@ public class LevelTests
         Play.Do("wait 0.3");
         Assert.Equal(Vector3.zero, Camera.main.transform.localPosition);
         Assert.Same(Assets.DefaultMaterial, bush.material);
+
+        // Resting beyond the bottom and right margins: the shift ends with the ball inside both.
+        Ball.ActiveBall.transform.position = new Vector3(5.5f, 0.25f, -7);
+        Ball.ActiveBall.rb.velocity = Vector3.zero;
+        Rest();
+        Play.WaitFor(() => Play.Shown("Pointer"), 5);
+        Assert.True(Play.BallOnScreen().x <= 1080 * 0.66f + 1 && Play.BallOnScreen().y >= 1080 * 0.34f - 1);
     }
 
     [Fact]
     public void Job11_PocketShowsWordAndNextSublevel_LastOneWinsAndLoadsNextLevel()
     {
         Ball ball = Play.ToLevel(0);
+        Assets.Rewards.ballInPocketReward = 30;
         Level level = LevelsManager.LoadedLevel;
         Pocket pocket = LevelsManager.Instance.pocket;
         Play.Strike(0, 300);
@@ -262,7 +276,7 @@ public class LevelTests
         Assert.Equal(1, level.currentSubLevel);
         Assert.Equal(level.subLevels[1].pocketPosition.position, pocket.transform.position);
         Assert.True(Play.Shown("Sublevel_1") && Play.Shown("Sublevel_2"));
-        Assert.Contains("text Coins: 22", Play.Screen());
+        Assert.Contains("text Coins: 32", Play.Screen());
         Rest();
         Assert.Equal(level.subLevels[1].cameraPositon.position, Camera.main.transform.position);
         Assert.Equal(4, StrikesShown());
@@ -271,7 +285,7 @@ public class LevelTests
         Play.WaitFor(() => Play.Shown("WinPanel"), 8);
         Assert.False(Play.Shown("HUD"));
         Assert.Equal(1, PlayerPrefs.GetInt("gamesPlayedCount"));
-        Assert.Equal(64, Shop.Instance.PlayerCoinsCount);
+        Assert.Equal(84, Shop.Instance.PlayerCoinsCount);
         Assert.True(Play.Shown("NewBallPanel"));
         Assert.DoesNotContain("scene: 2", Play.Do("wait 5"));
         printed = Play.Do("click CloseNewBall", "wait 5");

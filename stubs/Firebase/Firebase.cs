@@ -1,4 +1,4 @@
-// Stand-in for the Firebase SDK (App, Analytics, Remote Config, Instance ID): plain, prints events, reads remote values from a file.
+// Stand-in for the Firebase SDK (App, Extensions, Analytics, Remote Config, Instance ID): plain, prints events, reads remote values from a file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,6 +20,18 @@ namespace Firebase
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
         {
             return Task.FromResult(DependencyStatus.Available);
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        // The continuation runs on the frame loop, Unity's main thread.
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(continuation, UnityEngine.Engine.scheduler);
         }
     }
 }

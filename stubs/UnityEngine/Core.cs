@@ -273,7 +273,7 @@ namespace UnityEngine
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static bool makingAssets, building;
         static int mainThread = Thread.CurrentThread.ManagedThreadId;
-        static readonly MainScheduler scheduler = new MainScheduler();
+        internal static readonly MainScheduler scheduler = new MainScheduler();
         static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly List<Action> pendingActions = new List<Action>();
         public static readonly Dictionary<int, Action> Scenes = new Dictionary<int, Action>();
@@ -546,7 +546,7 @@ namespace UnityEngine
             Input.Clear();
         }
 
-        sealed class MainScheduler : TaskScheduler
+        internal sealed class MainScheduler : TaskScheduler
         {
             readonly Queue<Task> queue = new Queue<Task>();
             protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }
