@@ -103,13 +103,11 @@ public class PointerHandler : MonoBehaviour
     }
     public void OnMouseExit()
     {
-        var helper = true;
-
         // Exit and enter only react while the single touch is moving, so a stationary touch never
         // flips the state.
         if (Input.touchCount != 1) return;
         if (Input.GetTouch(0).phase != TouchPhase.Moved) return;
-        if (mouseInside != helper) return;
+        if (mouseInside != true) return;
 
         try
         {
@@ -168,8 +166,6 @@ public class PointerHandler : MonoBehaviour
 
     public void OnMouseUp()
     {
-        var helper = true;
-
         try
         {
             if (IsPointerOnScreenEdge())
@@ -187,7 +183,7 @@ public class PointerHandler : MonoBehaviour
                 poiterEndPosition = Input.mousePosition;
                 onDragEnded?.Invoke(pointerStartPosition, poiterEndPosition);
             }
-            else if (mouseInside == helper)
+            else if (mouseInside == true)
             {
                 SetAnimActive(true);
                 ShowImages(false);

@@ -87,17 +87,17 @@ public class Shop : MonoBehaviour
     /// </summary>
     public void OnEnable(bool selectBall)
     {
-        var anyNotXX = false;
+        var anyNotNotified = false;
         for (int i = 0; i < shopData.items.Length; i++)
         {
             // A missing key reads as 1, so an item counts as notified unless a 0 was saved when it
             // was unlocked.
             shopData.items[i].notified = PlayerPrefs.GetInt("ShopItemNotified_" + i, 1) == 1;
             if (!shopData.items[i].notified)
-                anyNotXX = true;
+                anyNotNotified = true;
         }
 
-        UpdateNotifyIcons(anyNotXX);
+        UpdateNotifyIcons(anyNotNotified);
 
         var count = 0;
         // Indexes shopData.items by the shopItems index, so shopItems must not be longer than
