@@ -234,16 +234,13 @@ public class FirebaseController : AbstractSDKController
             UnityEngine.Debug.Log("LogLevelComplete: " + number);
         }
     }
-    /// <summary>
-    /// Parameters are cast to long because that is the integer type Firebase parameters take.
-    /// </summary>
     public void LogLevelFailed(int number, int attempt)
     {
         if (!isActive) { return; }
         Parameter[] parameters = new Parameter[]
         {
-            new Parameter(FirebaseAnalytics.ParameterLevel, (long)number),
-            new Parameter("attempts_count", (long)attempt)
+            new Parameter(FirebaseAnalytics.ParameterLevel, number),
+            new Parameter("attempts_count", attempt)
         };
         FirebaseAnalytics.LogEvent("levelFailed", parameters);
         if (printDebug)
@@ -275,8 +272,8 @@ public class FirebaseController : AbstractSDKController
         if (!isActive) { return; }
         Parameter[] parameters = new Parameter[]
         {
-            new Parameter(FirebaseAnalytics.ParameterLevel, (long)number),
-            new Parameter("attempts_count", (long)attempt)
+            new Parameter(FirebaseAnalytics.ParameterLevel, number),
+            new Parameter("attempts_count", attempt)
         };
         FirebaseAnalytics.LogEvent("playerDies", parameters);
         if (printDebug)

@@ -155,19 +155,12 @@ public class RecordsCounter : MonoBehaviour
     /// </summary>
     public void UpdateLastDate()
     {
-        int year;
-        int month;
-        int day;
-
         var now = DateTime.Now;
         PlayerPrefs.SetInt("lastYear", now.Year);
-        year = now.Year;
         PlayerPrefs.SetInt("lastMonth", now.Month);
-        month = now.Month;
         PlayerPrefs.SetInt("lastDay", now.Day);
-        day = now.Day;
 
-        lastDate = new DateTime(year, month, day);
+        lastDate = new DateTime(now.Year, now.Month, now.Day);
     }
 
     /// <summary>
