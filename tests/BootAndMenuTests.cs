@@ -20,7 +20,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job01_ConsentOnFirstLaunch()
+    public void ConsentOnFirstLaunch()
     {
         Play.Launch();
         string screen = Play.Screen();
@@ -52,7 +52,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job02_PrivacySettings()
+    public void PrivacySettings()
     {
         Play.Launch();
         string screen = Play.Do("click Settings", "wait 1", "screen");
@@ -88,7 +88,7 @@ public class BootAndMenuTests
     [Theory]
     [InlineData(false, "http://www.gamestudio.example/terms-of-use/", "http://www.gamestudio.example/mobile-apps-privacy-policy/")]
     [InlineData(true, "https://terms.example/v2", "https://policy.example/v2")]
-    public void Job03_PrivacyPolicyAndTerms(bool resource, string terms, string policy)
+    public void PrivacyPolicyAndTerms(bool resource, string terms, string policy)
     {
         string file = Path.Combine(AppContext.BaseDirectory, "Resources", "privacyUrls.txt");
         try
@@ -105,7 +105,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job04_LoadingWithRemoteTuning()
+    public void LoadingWithRemoteTuning()
     {
         Play.Launch(remoteConfig: "{\"minStrikeForceLevel_0\": 3, \"maxStrikeForceLevel_0\": 12, \"strikesCountLevel_1_sublevel_0\": 7, \"gravityMoon_1\": 0.3}");
         Assert.False(Play.Shown("Logo"));
@@ -144,7 +144,7 @@ public class BootAndMenuTests
     [Theory]
     [InlineData(2, 3, "3", "4")]
     [InlineData(5, -1, "6", "∞")]
-    public void Job05_MainMenu(int current, int next, string currentShown, string nextShown)
+    public void MainMenu(int current, int next, string currentShown, string nextShown)
     {
         Play.Launch();
         PlayerPrefs.SetInt("CurrentLevel", current);
@@ -157,7 +157,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job15_RecordsAndDayStreak()
+    public void RecordsAndDayStreak()
     {
         Play.ToLevel(0);
         Play.Strike(0, 300);
@@ -197,7 +197,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job16_SettingsPanel()
+    public void SettingsPanel()
     {
         Play.ToMenu();
         string screen = Play.Do("click SettingsButton", "screen");
@@ -219,7 +219,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job17_Sounds()
+    public void Sounds()
     {
         Play.ToLevel(0);
         string printed = Play.Strike(0, 300) + Play.Do("wait 8");
@@ -251,7 +251,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job19_Cheats()
+    public void CheatsOnlyWithRemoteFlag_DeleteSavesAndJumpToLevel()
     {
         Play.ToMenu();
         Assert.DoesNotContain("DeleteSaves", Play.Screen());
@@ -273,7 +273,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job20_SdkWrappers()
+    public void SdkWrappers()
     {
         Play.Launch();
         Assert.DoesNotContain("facebook", Play.Do("pause", "resume"));
@@ -301,7 +301,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job21_SmallPartsInBootAndMenu()
+    public void SmallPartsInBootAndMenu()
     {
         Play.Launch();
         string screen = Play.Screen();
@@ -317,7 +317,7 @@ public class BootAndMenuTests
     }
 
     [Fact]
-    public void Job21_SmallPartsInLevel()
+    public void SmallPartsInLevel()
     {
         Ball ball = Play.ToLevel(0, Cheats);
         Camera camera = Camera.main;

@@ -35,7 +35,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job06_LevelStartLoadsSavedLevelThenStartsSublevel1()
+    public void LevelStartLoadsSavedLevelThenStartsSublevel1()
     {
         Play.Launch();
         PlayerPrefs.SetInt("NextLevel", 3);
@@ -79,7 +79,7 @@ public class LevelTests
     [InlineData(3)]
     [InlineData(4)]
     [InlineData(5)]
-    public void Job07_OpeningPlaysThroughToSublevel1(int index)
+    public void OpeningPlaysThroughToSublevel1(int index)
     {
         Play.Launch();
         Play.ToLevelScene(index);
@@ -101,7 +101,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job08_DragFromBallAimsAndStrikes_DragToEdgeIsCancelled()
+    public void DragFromBallAimsAndStrikes_DragToEdgeIsCancelled()
     {
         Ball ball = Play.ToLevel(0);
         Vector2 at = Play.BallOnScreen();
@@ -134,7 +134,7 @@ public class LevelTests
     [InlineData(0, 400, true, 0, 1)]
     [InlineData(400, 0, true, -1, 0)]
     [InlineData(0, -130, false, 0, -1)]
-    public void Job08_StrikeForceClampedAndOppositeToDrag(float dx, float dy, bool max, float x, float z)
+    public void StrikeForceClampedAndOppositeToDrag(float dx, float dy, bool max, float x, float z)
     {
         Ball ball = Play.ToLevel(0, "{\"minStrikeForceLevel_0\": 6}");
         GameController gc = GameController.ActiveGameController;
@@ -144,7 +144,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job08_StrikesRunOut_RestingLoses_DragLosesWithoutStriking()
+    public void StrikesRunOut_RestingLoses_DragLosesWithoutStriking()
     {
         Play.ToLevel(0, OneStrike);
         string printed = Play.Strike(0, 140) + Rest();
@@ -157,7 +157,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job09_BallRollsWithGrowingDrag_GeyserThrowsIt_ThenRests()
+    public void BallRollsWithGrowingDrag_GeyserThrowsIt_ThenRests()
     {
         Ball ball = Play.ToLevel(0);
         Assert.Equal(Ball.BallState.idle, ball.State);
@@ -178,7 +178,7 @@ public class LevelTests
     [Theory]
     [InlineData(0.25f, 0.9f, 1.1f)]
     [InlineData(3, 1.5f, 2.2f)]
-    public void Job09_BallRestsAfterASecondSlowOnTheGround(float height, float stillMoving, float resting)
+    public void BallRestsAfterASecondSlowOnTheGround(float height, float stillMoving, float resting)
     {
         Ball ball = Play.ToLevel(0);
         Play.Strike(0, 130);
@@ -200,7 +200,7 @@ public class LevelTests
     [InlineData("unseen too long", 0, 0, 20, 0, 0, 0, 0, 0.8f, 1.3f)]
     [InlineData("hidden behind the rock", 0, 3, 0.25f, 3, 0, 0, 0, 0.8f, 1.3f)]
     [InlineData("out of the helping camera", 3, 17.54f, -9.875f, 0, 0, 0, 0, 0.8f, 1.3f)]
-    public void Job09_DeathPutsBallBackAndIsCounted(string reason, int level, float x, float y, float z, float vx, float vy, float vz, float alive, float dead)
+    public void DeathPutsBallBackAndIsCounted(string reason, int level, float x, float y, float z, float vx, float vy, float vz, float alive, float dead)
     {
         Ball ball = Play.ToLevel(level);
         Vector3 start = ball.transform.position;
@@ -221,7 +221,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job09_MoonPullsBallTowardItsCentre()
+    public void MoonPullsBallTowardItsCentre()
     {
         Ball ball = Play.ToLevel(3);
         Vector3 centre = new Vector3(0, -20, 0);
@@ -234,7 +234,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job10_BallRestingNearEdgeShiftsCamera_ThenBushTurnsTransparent_NextDragEasesBack()
+    public void BallRestingNearEdgeShiftsCamera_ThenBushTurnsTransparent_NextDragEasesBack()
     {
         Play.ToLevel(0, WeakStrikes);
         Play.Strike(300, 300);
@@ -261,7 +261,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job11_PocketShowsWordAndNextSublevel_LastOneWinsAndLoadsNextLevel()
+    public void PocketShowsWordAndNextSublevel_LastOneWinsAndLoadsNextLevel()
     {
         Ball ball = Play.ToLevel(0);
         Assets.Rewards.ballInPocketReward = 30;
@@ -295,7 +295,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job12_LoseOfferCountsDownToLosePanel_RestartReplays_ReviveGivesFullStrikes()
+    public void LoseOfferCountsDownToLosePanel_RestartReplays_ReviveGivesFullStrikes()
     {
         Play.ToLevel(0, OneStrike);
         Play.Strike(0, 140);
@@ -323,7 +323,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job13_CoinsAtSpawnsAddUpAndWinSavesThem()
+    public void CoinsAtSpawnsAddUpAndWinSavesThem()
     {
         Ball ball = Play.ToLevel(0);
         Level level = LevelsManager.LoadedLevel;
@@ -342,7 +342,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job14_ShopShowsBuysAndUseEquipsNewBallInPlay()
+    public void ShopShowsBuysAndUseEquipsNewBallInPlay()
     {
         Play.Launch();
         PlayerPrefs.SetInt("Coins", 60);
@@ -376,7 +376,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job14_ProgressUnlocksBalls_TooFewCoinsBuysNothing()
+    public void ProgressUnlocksBalls_TooFewCoinsBuysNothing()
     {
         Play.Launch();
         System.DateTime yesterday = System.DateTime.Now.AddDays(-1);
@@ -419,7 +419,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job18_TutorialHandUntilFirstDrag_NeverAgain()
+    public void TutorialHandUntilFirstDrag_NeverAgain()
     {
         Play.Launch();
         Play.Do("click Accept", "wait 4", "click Play");
